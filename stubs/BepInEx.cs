@@ -28,7 +28,7 @@ namespace BepInEx.Unity.IL2CPP
     {
         public BepInEx.Logging.ManualLogSource Log { get; }
 
-        protected BasePlugin() => Log = new(GetType().GetCustomAttribute<BepInPlugin>()?.Name ?? GetType().Name);
+        protected BasePlugin() => Log = new(GetType().GetCustomAttribute<BepInPlugin>().Name);
 
         public abstract void Load();
     }
